@@ -1,0 +1,62 @@
+using UnityEngine;
+
+public class PlaneCameraClipping : MonoBehaviour
+{
+	public bool Reversed;
+	public Transform Mirror;
+	private Camera c;
+	private Transform MyTransform;
+	private Vector3 MirrorNormalDirection;
+	private Vector3 MirrorNormal;
+
+	void Start ()
+	{
+		c = GetComponent<Camera> ();
+		MyTransform = transform;
+		MirrorNormalDirection = Mirror.GetComponent<MeshFilter> ().mesh.normals [0];
+	}
+
+	void Update ()
+	{
+		Vector3 CamPosToMirrorPos = MyTransform.position - Mirror.transform.position;
+		if (Vector3.Dot (CamPosToMirrorPos, MirrorNormalDirection) > 0) {
+			MirrorNormal = MirrorNormalDirection;
+		} else {
+			MirrorNormal = -MirrorNormalDirection;
+		}
+		Plane m = new Plane (MirrorNormal, Mirror.position);
+		Ray ray = new Ray (MyTransform.position, -MirrorNormal);
+		float intersectionDistance;
+		m.Raycast (ray, out intersectionDistance);
+        
+		int sSign = 1;
+		if (Reversed) {
+			sSign = -1;
+		}
+        
+		Vector4 clipPlane = CameraSpacePlane (c, Mirror.position, MirrorNormal, sSign);
+		c.projectionMatrix = CalculateObliqueMatrixOrtho (c.projectionMatrix, clipPlane);
+	}
+
+	Matrix4x4 CalculateObliqueMatrixOrtho (Matrix4x4 projection, Vector4 clipPlane)
+	{
+		Vector4 q = projection.inverse * new Vector4 (Mathf.Sign (clipPlane.x), Mathf.Sign (clipPlane.y), 1f, 1f);
+		Vector4 c = clipPlane * (2.0f / (Vector4.Dot (clipPlane, q)));
+        
+		projection [2] = c.x - projection [3];
+		projection [6] = c.y - projection [7];
+		projection [10] = c.z - projection [11];
+		projection [14] = c.w - projection [15];
+        
+		return projection;
+	}
+
+	Vector4 CameraSpacePlane (Camera cam, Vector3 pos, Vector3 normal, float sideSign)
+	{
+		Vector3 offsetPos = pos;
+		Matrix4x4 m = cam.worldToCameraMatrix;
+		Vector3 cpos = m.MultiplyPoint (offsetPos);
+		Vector3 cnormal = m.MultiplyVector (normal).normalized * sideSign;
+		return new Vector4 (cnormal.x, cnormal.y, cnormal.z, -Vector3.Dot (cpos, cnormal));
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace LiteNetLib
+{
+	public interface INetLogger
+	{
+		void WriteNet(ConsoleColor color, string str, params object[] args);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class Billboard : MonoBehaviour
+{
+	void Update() {
+		transform.LookAt(Camera.main.transform);
+	}
+}
