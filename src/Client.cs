@@ -71,7 +71,7 @@ public class Client : MonoBehaviour
         if (Input.GetKeyDown("1"))
         {
             Logger.Log("Sending message to server. SocketID " + GameServer.ConnectId, Log_Channel.NETWORKING);
-            multiplayer.SendSocketMessage((byte)MessageTypes.STRING, "Hello Server!", GameServer);
+            multiplayer.SendSocketMessage((byte)ServerMessageTypes.STRING, "Hello Server!", GameServer);
         }
     }
 
@@ -103,6 +103,7 @@ public class Client : MonoBehaviour
             case ClientMessageTypes.FLOAT:
                 break;
             case ClientMessageTypes.OBJECT_TO_SPAWN:
+                reader.SetPositionAsStart(-1);
                 SpawnSingle(reader);
                 break;
             case ClientMessageTypes.STATE_UPDATE:
@@ -115,7 +116,7 @@ public class Client : MonoBehaviour
     {
         Logger.Log("Attempting to tell the server we have connected to it...");
         NetDataWriter writer = new NetDataWriter(sizeof(byte), true);
-        writer.Put((byte)MessageTypes.GOT_ID);
+        writer.Put((byte)ServerMessageTypes.GOT_ID);
         GameServer.Send(writer, DeliveryMethod.ReliableUnordered);
     }
 

@@ -53,17 +53,17 @@ public class Multiplayer : MonoBehaviour, INetEventListener
         client = GetComponent<Client>();
         server.multiplayer = this;
         client.multiplayer = this;
+    }
+    private void Start()
+    {
+        client.Init();
+        server.Init();
 
         string commands = Environment.CommandLine;
         if (IsServer || commands.Contains("-batchmode"))
         {
             StartServer();
         }
-    }
-    private void Start()
-    {
-        client.Init();
-        server.Init();
     }
 
     private void OnDisable()

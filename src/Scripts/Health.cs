@@ -26,6 +26,7 @@ public class Health : MonoBehaviour {
     }
 
     void Rpc_Respawn() {
+        transform.position = GameObject.FindWithTag("LevelControl").GetComponent<LevelController>().multiplayer.SpawnPoints[0].position;
     }
 
     void OnChangeHealth(int health) {

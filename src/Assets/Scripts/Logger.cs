@@ -345,6 +345,9 @@ public static class Logger
 		}
 
 		LogStream.Flush();
+		WarningStream.Flush();
+		ErrorStream.Flush();
+		foreach(FileStream stream in ChannelStreams)	stream.Flush();
 	}
 	
 	//Write LoggerMessage to files

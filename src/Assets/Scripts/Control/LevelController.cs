@@ -45,6 +45,10 @@ public class LevelController : MonoBehaviour {
 		MainCameraTransform = Camera.main.GetComponent<Transform> ();
 		MainCamera = MainCameraTransform.GetComponent<Camera> ();
 		DevTools = GetComponent<DeveloperTools> ();
+		Logger.levelControl = this;
+		MainThreadDispatcher.levelControl = this;
+		NetData.Awake ();
+		Logger.Awake ();
         if(!Directory.Exists(Application.dataPath + "/SaveData/"))
         {
             Directory.CreateDirectory(Application.dataPath + "/SaveData/");
@@ -52,8 +56,14 @@ public class LevelController : MonoBehaviour {
 		OnScreenSizeChangedFunctions.Add (ApplyChangedFOV);
 	}
 
+	void Update ()
+	{
+		MainThreadDispatcher.Update ();
+	}
+
 	void LateUpdate ()
 	{
+		Logger.LateUpdate ();
 		if ((Screen.width != LastScreenWidth) || (Screen.height != LastScreenHeight)) {
 			foreach (Action i in OnScreenSizeChangedFunctions) {
 				i ();
@@ -62,6 +72,11 @@ public class LevelController : MonoBehaviour {
 			LastScreenHeight = Screen.height;
 		}
 
+	}
+
+	void OnDestroy ()
+	{
+		Logger.OnDestroy ();
 	}
 
 	public void RegisterOnScreenSizeChanged (Action method)

@@ -5,19 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
-public struct DebugTextParameters
-{
-
-	public Color colr;
-	public Vector3 Position;
-	public TextAlignment alignment;
-	public TextAnchor anchor;
-	public string text;
-	public int fontSize;
-	public float characterSize;
-}
-
- 
 public class DebugHelper : MonoBehaviour
 {
 	LoggerMessageInstance logMessage = new LoggerMessageInstance ();

@@ -57,7 +57,7 @@ public class Server : MonoBehaviour {
 		if(Input.GetKeyDown("1")) {
 			foreach(long keyID in PlayerIDs) {
 				Logger.Log("Sending message to " + keyID,Log_Channel.NETWORKING);
-				multiplayer.SendSocketMessage(ServerMessageTypes.STRING,"Hello Client " + keyID + "!", ConnectedPeers[keyID]);
+				multiplayer.SendSocketMessage((byte)ClientMessageTypes.STRING,"Hello Client " + keyID + "!", ConnectedPeers[keyID]);
 			}
 		}
 	}
@@ -138,7 +138,7 @@ public class Server : MonoBehaviour {
 	public void SendSetPlayerID(NetPeer Target, long id) {
 		var untyped = new NetDataWriter(9, true);
 
-		untyped.Put((byte)ServerMessageTypes.GOT_ID);
+		untyped.Put((byte)ClientMessageTypes.SET_PLAYER_ID);
 		untyped.Put(id);
 
 		ConnectedPeers.Add(id,Target);
@@ -149,8 +149,7 @@ public class Server : MonoBehaviour {
 		Logger.Log("SendSpawnPlayerToAllButID  " + PlayerID,Log_Channel.NETWORKING);
 		var untyped = new NetDataWriter();
 
-		untyped.Put((byte)ServerMessageTypes.OBJECT_TO_SPAWN);
-		untyped.Put((byte)NetworkObjectType.PEASANT);
+		untyped.Put((byte)ClientMessageTypes.SPAWN_PLAYER);
 		untyped.Put(PlayerID);
 
 		NetRootObjData obj = new NetRootObjData() {
@@ -161,7 +160,7 @@ public class Server : MonoBehaviour {
 		lock(NetData.UniqueIDLock) {
 			for(int i=0;i<multiplayer.numPlayerNetSyncs;i++) {
 				obj.ObjIDs[i] = multiplayer.GetUniqueID(NetData.Objects.ContainsKey);
-				NetData.TryAddObject(obj.ObjIDs[i],null,null);
+				NetData.TryAddObject(obj.ObjIDs[i],null);
 			}
 		}
 
@@ -193,7 +192,7 @@ public class Server : MonoBehaviour {
 	void SendGameStatePackageTo(long PlayerID) {
 		var untyped = new NetDataWriter();
 
-		untyped.Put((byte)ServerMessageTypes.GOT_ID_ANSWER);
+		untyped.Put((byte)ClientMessageTypes.GAMESTATEPACKAGE);
 		untyped.Put(PlayerIDs.Count);
 
 		foreach(NetworkObjectType type in Enum.GetValues(typeof(NetworkObjectType))) {
@@ -229,9 +228,12 @@ public class Server : MonoBehaviour {
 			var objdata= pairs.Value;
 
 			var sync = objdata.netSync;
+			output.Put(objdata.ObjIDs[0]);
 			sync.GetData(ref output);
 
-			queue.Add(objdata.ObjIDs[0],output.Data);
+			var bytes = new byte[output.Length];
+			Buffer.BlockCopy(output.Data,0,bytes,0,output.Length);
+			queue.Add(objdata.ObjIDs[0],bytes);
 			output.Reset();
 
 			Logger.Log("Generating update for server object " + sync.name + " id " + objdata.ObjIDs[0],Log_Channel.NETWORKING,Log_Priority.LOW);
@@ -246,7 +248,7 @@ public class Server : MonoBehaviour {
 			if(queue_to_percat.Size() <= 0)	continue;
 
 			NetDataWriter updates = new NetDataWriter();
-			updates.Put((byte)ServerMessageTypes.STATE_UPDATE);
+			updates.Put((byte)ClientMessageTypes.STATE_UPDATE);
 			
 			//Do your own generation of ServerObject updates first
 			foreach(NetworkObjectType typ in Enum.GetValues(typeof(NetworkObjectType))) {
@@ -309,7 +311,7 @@ public class Server : MonoBehaviour {
 		long id;
 		lock(NetData.UniqueIDLock) {
 			id = multiplayer.GetUniqueID(NetData.Objects.ContainsKey);
-			NetData.TryAddObject(id,null,null);
+			NetData.TryAddObject(id,null);
 		}
 
 		var obj = new NetRootObjData() {
@@ -323,7 +325,7 @@ public class Server : MonoBehaviour {
 			NetData.TryAddMyRootObject(ObjType,id,obj);
 		}
 
-		untyped.Put((byte)ServerMessageTypes.OBJECT_SPAWN_ACTION);
+		untyped.Put((byte)ClientMessageTypes.OBJECT_TO_SPAWN);
 		untyped.Put((byte)ObjType);
 		untyped.Put(Owner);
 		untyped.PutArray(new long[] {id});

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class UIElement : MonoBehaviour
+{
+
+	public virtual void OnSelect ()
+	{
+	}
+}
