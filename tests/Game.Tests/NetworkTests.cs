@@ -1,0 +1,181 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using LiteNetLib.Utils;
+using UnityEngine;
+using Xunit;
+
+public class NetworkTests
+{
+	static PlayerData[] Players()
+	{
+		return NetData.RootObjects[(int)NetworkObjectType.PEASANT].Values.Where(r => r.netSync != null).Select(r => r.netSync.GetComponent<PlayerData>()).ToArray();
+	}
+
+	// The example as a server in another process, with this process's scene joined to it as a client.
+	static Peer JoinServer(World world)
+	{
+		Peer server = new Peer(world.Port, true);
+		Assert.True(server.Logged("Server socket open"));
+		world.Key("RightArrow");
+		Assert.True(world.Until(() => Players().Any(p => p.IsMine)));
+		return server;
+	}
+
+	// This process's scene as the server, with the example joined to it as a client in another process.
+	static Peer JoinClient(World world, int players = 1)
+	{
+		world.Key("LeftArrow");
+		Peer client = new Peer(world.Port, false);
+		client.Send("RightArrow");
+		Assert.True(client.Logged("has been assigned to me!"));
+		Assert.True(world.Until(() => Players().Length == players));
+		return client;
+	}
+
+	[Fact]
+	public void JoinGetsAnIdAndSpawnsItsOwnControllablePlayer()
+	{
+		using (World world = new World())
+		using (Peer server = JoinServer(world))
+		{
+			PlayerData mine = Players().Single(p => p.IsMine);
+			Assert.True(world.Net.IsConnected);
+			Assert.Equal(world.Net.client.MyPlayerID, mine.id);
+			Assert.True(mine.playerControl.enabled);
+			Assert.True(world.Logged("Player id " + mine.id + " has been assigned to me!"));
+			Assert.True(server.Logged("follow up connection event received"));
+		}
+	}
+
+	[Fact]
+	public void OthersSeeAJoinAtTheSpawnPoint()
+	{
+		using (World world = new World())
+		using (Peer server = JoinServer(world))
+		using (Peer other = new Peer(world.Port, false))
+		{
+			other.Send("RightArrow");
+			Assert.True(world.Until(() => Players().Length == 2));
+			PlayerData joined = Players().Single(p => !p.IsMine);
+			Assert.False(joined.playerControl.enabled);
+			Assert.Equal(world.Net.SpawnPoints[0].position, joined.transform.position);
+			Assert.True(world.Logged("Spawn complete for id " + joined.id));
+		}
+	}
+
+	[Fact]
+	public void StateOfAMovingPlayerReachesTheOtherClients()
+	{
+		using (World world = new World())
+		using (Peer server = JoinServer(world))
+		using (Peer other = new Peer(world.Port, false))
+		{
+			other.Send("RightArrow");
+			Assert.True(world.Until(() => Players().Length == 2));
+			Transform copy = Players().Single(p => !p.IsMine).transform;
+			other.Send("axis Vertical Movement 1");
+			Assert.True(world.Until(() => copy.position.z > 2f));
+			Assert.True(server.Logged("Got state from"));
+		}
+	}
+
+	[Fact]
+	public void TextGoesBothWays()
+	{
+		using (World world = new World())
+		using (Peer client = JoinClient(world))
+		{
+			client.Send("1");
+			Assert.True(world.Logged("Hello Server!"));
+			long id = Players()[0].id;
+			world.Key("1");
+			Assert.True(client.Logged("Hello Client " + id + "!"));
+		}
+	}
+
+	[Fact]
+	public void ServerDropsAQuittingClientAndItsPlayer()
+	{
+		using (World world = new World())
+		using (Peer client = JoinClient(world))
+		{
+			PlayerData player = Players()[0];
+			client.Quit();
+			Assert.True(world.Logged("remote client " + player.id + " disconnected"));
+			string log = world.Log("ALL.log");
+			Assert.Contains("Reason for disconnect: ", log);
+			Assert.Contains("Removed connection " + player.id, log);
+			Assert.False(player);
+		}
+	}
+
+	[Fact]
+	public void ClientWhoseServerQuitsIsNoLongerConnected()
+	{
+		using (World world = new World())
+		using (Peer server = JoinServer(world))
+		{
+			server.Quit();
+			Assert.True(world.Until(() => !world.Net.IsConnected));
+		}
+	}
+
+	[Fact]
+	public void SpawnObjectSpawnsOnTheServerAndEachClient()
+	{
+		using (World world = new World())
+		using (Peer client = JoinClient(world))
+		{
+			world.Net.server.SendSpawnObject(-1, NetworkObjectType.PHYSICS_OBJECT, (byte)PhysicsPropType.SPHERE);
+			NetRootObjData prop = null;
+			Assert.True(world.Until(() => (prop = NetData.RootObjects[(int)NetworkObjectType.PHYSICS_OBJECT].Values.Single()).netSync != null));
+			Assert.Equal(PhysicsPropType.SPHERE, ((PhysicsPropSync)prop.netSync).propType);
+			Assert.True(client.Logged("ID " + prop.ObjIDs[0] + " registered"));
+		}
+	}
+
+	[Fact]
+	public void ServerObjectUpdatesStartWithTheObjectIdAsTheClientReadsThem()
+	{
+		using (World world = new World())
+		{
+			world.Key("LeftArrow");
+			world.Net.server.SendSpawnObject(-1, NetworkObjectType.PHYSICS_OBJECT, 0);
+			world.Frames(1);
+			NetRootObjData prop = NetData.MyRootObjects[(int)NetworkObjectType.PHYSICS_OBJECT].Values.Single();
+			ServerStateUpdateQueue_WithID_WithType queue = null;
+			object[] args = { 7L, NetworkObjectType.PHYSICS_OBJECT, queue };
+			typeof(Server).GetMethod("GenerateServerObjectUpdates", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(world.Net.server, args);
+			byte[] update = ((ServerStateUpdateQueue_WithID_WithType)args[2]).Get(prop.ObjIDs[0]);
+			Assert.Equal(prop.ObjIDs[0], BitConverter.ToInt64(update, 0));
+
+			NetDataWriter message = new NetDataWriter();
+			foreach (NetworkObjectType typ in Enum.GetValues(typeof(NetworkObjectType)))
+			{
+				message.Put((short)(typ == NetworkObjectType.PHYSICS_OBJECT ? 1 : 0));
+				if (typ == NetworkObjectType.PHYSICS_OBJECT) message.Put(update);
+			}
+			NetDataReader reader = new NetDataReader(message.Data);
+			reader.SetPositionAsStart(message.Length);
+			world.Net.client.HandleStateUpdate(ref reader);
+			Assert.Equal(0, reader.AvailableBytes);
+		}
+	}
+
+	[Fact]
+	public void StateUpdateQueueKeepsTheLatestUpdateAnObjectAndForgetsAPlayer()
+	{
+		ServerStateUpdateQueue queue = new ServerStateUpdateQueue();
+		queue.ReplaceUpdates_ForId_WithType_AndObjId(1, NetworkObjectType.PEASANT, 10, new byte[] { 1 });
+		queue.ReplaceUpdates_ForId_WithType_AndObjId(1, NetworkObjectType.PEASANT, 10, new byte[] { 2 });
+		queue.ReplaceUpdates_ForId_WithType_AndObjId(1, NetworkObjectType.PEASANT, 11, new byte[] { 3 });
+		queue.ReplaceUpdates_ForId_WithType_AndObjId(2, NetworkObjectType.PEASANT, 10, new byte[] { 4 });
+		Assert.Equal(new byte[] { 2 }, queue.GetStateUpdate_ForId_WithType_AndObjId(1, NetworkObjectType.PEASANT, 10));
+		Assert.Equal(2, queue.GetStateUpdates_ForId_WithType(1, NetworkObjectType.PEASANT).Size());
+		Assert.True(queue.RemoveUpdates_ForId(1));
+		Assert.Null(queue.GetStateUpdate_ForId_WithType_AndObjId(1, NetworkObjectType.PEASANT, 10));
+		Assert.Equal(new byte[] { 4 }, queue.GetStateUpdate_ForId_WithType_AndObjId(2, NetworkObjectType.PEASANT, 10));
+		Assert.Equal(0, queue.GetStateUpdates_ForId(3).Size());
+	}
+}
