@@ -22,7 +22,7 @@ public static class Scene
 		Physics.gravity = Vector3.zero;
 		Material material = new Material(Shader.Find("Standard")) { name = "Default" };
 
-		GameObject level = new GameObject("LevelControl", typeof(LevelController), typeof(DeveloperTools), typeof(Multiplayer), typeof(Server), typeof(Client), typeof(UIManager));
+		GameObject level = new GameObject("LevelControl", typeof(LevelController), typeof(Multiplayer), typeof(Server), typeof(Client), typeof(UIManager));
 		level.tag = "LevelControl";
 		LevelController levelControl = level.GetComponent<LevelController>();
 		levelControl.Scene = new GameObject("Scene").transform;

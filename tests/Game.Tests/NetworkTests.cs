@@ -16,21 +16,25 @@ public class NetworkTests
 	static Peer JoinServer(World world)
 	{
 		Peer server = new Peer(world.Port, true);
-		Assert.True(server.Logged("Server socket open"));
-		world.Key("RightArrow");
-		Assert.True(world.Until(() => Players().Any(p => p.IsMine)));
-		return server;
+		return server.Check(() =>
+		{
+			Assert.True(server.Logged("Server socket open"));
+			world.Key("RightArrow");
+			Assert.True(world.Until(() => Players().Any(p => p.IsMine)));
+		});
 	}
 
 	// This process's scene as the server, with the example joined to it as a client in another process.
-	static Peer JoinClient(World world, int players = 1)
+	static Peer JoinClient(World world)
 	{
 		world.Key("LeftArrow");
 		Peer client = new Peer(world.Port, false);
-		client.Send("RightArrow");
-		Assert.True(client.Logged("has been assigned to me!"));
-		Assert.True(world.Until(() => Players().Length == players));
-		return client;
+		return client.Check(() =>
+		{
+			client.Send("RightArrow");
+			Assert.True(client.Logged("has been assigned to me!"));
+			Assert.True(world.Until(() => Players().Length == 1));
+		});
 	}
 
 	[Fact]

@@ -92,6 +92,21 @@ sealed class Peer : IDisposable
 		process.BeginOutputReadLine();
 	}
 
+	// Runs the peer's setup; a peer whose setup fails is ended at once.
+	public Peer Check(Action setup)
+	{
+		try
+		{
+			setup();
+			return this;
+		}
+		catch
+		{
+			Dispose();
+			throw;
+		}
+	}
+
 	public void Send(string line)
 	{
 		process.StandardInput.WriteLine(line);
