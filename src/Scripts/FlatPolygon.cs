@@ -110,7 +110,7 @@ public class FlatPolygon {
 
 		for (int i = 0; i < verts.Length; i++) {
 			uvs [i] = verts [i] - new Vector2 (minX, minY);
-			uvs [i].Scale (new Vector2 (maxX - minX, maxY - minY));
+			uvs [i].Scale (new Vector2 (1 / (maxX - minX), 1 / (maxY - minY)));
 		}
 
 		int[] trigs = new int[3 * (verts.Length - 2)];

@@ -30,6 +30,7 @@ namespace UnityEngine
 		static ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
 		static float fixedTime, resumeInput;
 		internal static bool cloning;
+		internal static int adding;
 		public static bool Loaded { get; private set; }
 
 		public static void Reset()

@@ -130,12 +130,17 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
+			// Required components come first, and wake before this one.
+			Host.adding++;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				if (!Host.cloning && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			}
+			Host.adding--;
+			components.Remove(c);
+			components.Add(c);
 			Host.FillNulls(c, 0);
-			Host.Added(c);
+			if (Host.adding == 0) Host.Added(c);
 			return c;
 		}
 

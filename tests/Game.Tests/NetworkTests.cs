@@ -37,6 +37,17 @@ public class NetworkTests
 		});
 	}
 
+	// Another client joins the same server, as another process.
+	static Peer JoinOther(World world)
+	{
+		Peer other = new Peer(world.Port, false);
+		return other.Check(() =>
+		{
+			other.Send("RightArrow");
+			Assert.True(world.Until(() => Players().Length == 2));
+		});
+	}
+
 	[Fact]
 	public void JoinGetsAnIdAndSpawnsItsOwnControllablePlayer()
 	{
@@ -57,10 +68,8 @@ public class NetworkTests
 	{
 		using (World world = new World())
 		using (Peer server = JoinServer(world))
-		using (Peer other = new Peer(world.Port, false))
+		using (Peer other = JoinOther(world))
 		{
-			other.Send("RightArrow");
-			Assert.True(world.Until(() => Players().Length == 2));
 			PlayerData joined = Players().Single(p => !p.IsMine);
 			Assert.False(joined.playerControl.enabled);
 			Assert.Equal(world.Net.SpawnPoints[0].position, joined.transform.position);
@@ -73,10 +82,8 @@ public class NetworkTests
 	{
 		using (World world = new World())
 		using (Peer server = JoinServer(world))
-		using (Peer other = new Peer(world.Port, false))
+		using (Peer other = JoinOther(world))
 		{
-			other.Send("RightArrow");
-			Assert.True(world.Until(() => Players().Length == 2));
 			Transform copy = Players().Single(p => !p.IsMine).transform;
 			other.Send("axis Vertical Movement 1");
 			Assert.True(world.Until(() => copy.position.z > 2f));

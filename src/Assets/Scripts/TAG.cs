@@ -47,7 +47,7 @@ public class TAG : MonoBehaviour {
 	{
 		//Change all tages to lower case to prevent ToLower() calls when comparing
 		int i = 0;
-		foreach(string s in TAGS)
+		foreach(string s in TAGS.ToArray())
 		{
 			TAGS[i] = s.ToLower();
 			++i;
