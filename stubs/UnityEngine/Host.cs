@@ -208,11 +208,6 @@ namespace UnityEngine
 			return new Coroutine();
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			routines.RemoveAll(r => r.owner == owner);
-		}
-
 		static bool Step(Routine r)
 		{
 			try
@@ -573,7 +568,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(string name) { KeyCode key; return Parse(name, out key) && down.Contains(key); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
 		public static bool GetButton(string buttonName) { return GetAxis(buttonName) != 0f; }
 		public static bool GetMouseButton(int button) { return mouse[button]; }
