@@ -53,11 +53,7 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			T copy = (T)Host.Clone(original, position, rotation);
-			return copy;
-		}
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Host.Clone(original, position, rotation); }
 		public static void Destroy(Object obj, float t = 0f) { Host.Destroy(obj, t); }
 	}
 

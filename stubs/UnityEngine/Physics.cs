@@ -81,18 +81,12 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public struct RaycastHit
 	{
 		public Vector3 point;
-		public Vector3 normal;
-		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider.transform; } }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
 	}
 
 	public static class Physics
@@ -155,14 +149,7 @@ namespace UnityEngine
 				if ((layerMask & (1 << c.gameObject.layer)) == 0 || b.Contains(origin) || !b.IntersectRay(ray, out d) || d > nearest) continue;
 				nearest = d;
 				hitInfo.collider = c;
-				hitInfo.distance = d;
 				hitInfo.point = ray.GetPoint(d);
-				Vector3 local = hitInfo.point - b.center;
-				Vector3 e = b.extents;
-				float nx = Mathf.Abs(local.x) - e.x, ny = Mathf.Abs(local.y) - e.y, nz = Mathf.Abs(local.z) - e.z;
-				if (nx >= ny && nx >= nz) hitInfo.normal = new Vector3(Mathf.Sign(local.x), 0f, 0f);
-				else if (ny >= nz) hitInfo.normal = new Vector3(0f, Mathf.Sign(local.y), 0f);
-				else hitInfo.normal = new Vector3(0f, 0f, Mathf.Sign(local.z));
 			}
 			return hitInfo.collider != null;
 		}
