@@ -83,9 +83,9 @@ public struct Quat_32b
         y *= ValueShift;
         z *= ValueShift;
 
-        uint ax = System.Convert.ToUInt32(x + 512.0f);
-        uint ay = System.Convert.ToUInt32(y + 512.0f);
-        uint az = System.Convert.ToUInt32(z + 512.0f);
+        uint ax = Math.Min(System.Convert.ToUInt32(x + 512.0f), 1023u);
+        uint ay = Math.Min(System.Convert.ToUInt32(y + 512.0f), 1023u);
+        uint az = Math.Min(System.Convert.ToUInt32(z + 512.0f), 1023u);
 
         returnVal = ax << 22;
         returnVal += ay << 12;

@@ -30,11 +30,11 @@ public class FlatPolygon {
 		verts = null;
 	}
 	public FlatPolygon(FlatPolygon other) {
-		Clockwise = true;
+		Clockwise = other.Clockwise;
 		matrix = other.matrix;
 		mat = other.mat;
 		layers = other.layers;
-		Depth = 0;
+		Depth = other.Depth;
 		verts = new Vector2[other.verts.Length];
 		for(int i = 0; i < other.verts.Length;i++){
 			verts[i] = other.verts[i];

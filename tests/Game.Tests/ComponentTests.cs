@@ -19,12 +19,13 @@ public class ComponentTests
 		return cam.GetComponent<Camera>();
 	}
 
-	// A flat mirror at the position whose mesh normals face along the normal.
+	// A flat mirror at the position, turned so that its mesh's upward normals face along the normal.
 	static Transform Mirror(Vector3 position, Vector3 normal)
 	{
 		GameObject mirror = new GameObject("Mirror", typeof(MeshFilter));
 		mirror.transform.position = position;
-		mirror.GetComponent<MeshFilter>().mesh.normals = new[] { normal, normal, normal, normal };
+		mirror.transform.rotation = Quaternion.FromToRotation(Vector3.up, normal);
+		mirror.GetComponent<MeshFilter>().mesh.normals = new[] { Vector3.up, Vector3.up, Vector3.up, Vector3.up };
 		return mirror.transform;
 	}
 
@@ -271,6 +272,10 @@ public class ComponentTests
 		Assert.All(counter.mesh.normals, n => Assert.Equal(Vector3.forward, n));
 		Assert.Equal(new Vector2(0.5f, 1f), clockwise.mesh.uv[2]);
 		Assert.Equal(new Bounds(new Vector3(1f, 1.5f, -1f), new Vector3(2f, 3f, 0f)), clockwise.mesh.bounds);
+		// A copy keeps the winding and the depth.
+		FlatPolygon copy = new FlatPolygon(counter);
+		Assert.Equal(counter.mesh.triangles, copy.mesh.triangles);
+		Assert.Equal(counter.mesh.bounds, copy.mesh.bounds);
 		// Two points make no mesh.
 		Assert.Null(new FlatPolygon(null, Matrix4x4.identity, 0f, Vector2.zero, new[] { Vector2.zero, Vector2.one }).mesh);
 	}
@@ -368,23 +373,29 @@ public class ComponentTests
 	}
 
 	[Fact]
-	public void PhysicsPropManagerBuildsAnEmptyPoolForEachPropType()
+	public void PhysicsPropManagerBuildsAnEmptyPoolForEachPropTypeEachTimeItsSceneLoads()
 	{
-		Host.Reset();
-		GameObject sphere = new GameObject("Sphere"), box = new GameObject("Box");
-		Host.Prefab(sphere);
-		Host.Prefab(box);
-		PhysicsPropManager manager = new GameObject("Props", typeof(PhysicsPropManager)).GetComponent<PhysicsPropManager>();
-		manager.Spawnables = new[]
+		object before = PhysicsPropManager.PrefabPool;
+		for (int load = 0; load < 2; load++)
 		{
-			new PhysicsPropManager.PropTypePair { Typ = PhysicsPropType.SPHERE, obj = sphere },
-			new PhysicsPropManager.PropTypePair { Typ = PhysicsPropType.BOX, obj = box }
-		};
-		Host.Load();
-		Host.Frame(0.02f);
-		Assert.Equal(2, PhysicsPropManager.PrefabPool.Length);
-		Assert.All(PhysicsPropManager.PrefabPool, Assert.Empty);
-		Host.Shutdown();
+			Host.Reset();
+			GameObject sphere = new GameObject("Sphere"), box = new GameObject("Box");
+			Host.Prefab(sphere);
+			Host.Prefab(box);
+			PhysicsPropManager manager = new GameObject("Props", typeof(PhysicsPropManager)).GetComponent<PhysicsPropManager>();
+			manager.Spawnables = new[]
+			{
+				new PhysicsPropManager.PropTypePair { Typ = PhysicsPropType.SPHERE, obj = sphere },
+				new PhysicsPropManager.PropTypePair { Typ = PhysicsPropType.BOX, obj = box }
+			};
+			Host.Load();
+			Host.Frame(0.02f);
+			Assert.NotSame(before, PhysicsPropManager.PrefabPool);
+			before = PhysicsPropManager.PrefabPool;
+			Assert.Equal(2, PhysicsPropManager.PrefabPool.Length);
+			Assert.All(PhysicsPropManager.PrefabPool, Assert.Empty);
+			Host.Shutdown();
+		}
 	}
 
 	[Fact]

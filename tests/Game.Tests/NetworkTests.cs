@@ -143,6 +143,24 @@ public class NetworkTests
 			Assert.True(world.Until(() => (prop = NetData.RootObjects[(int)NetworkObjectType.PHYSICS_OBJECT].Values.Single()).netSync != null));
 			Assert.Equal(PhysicsPropType.SPHERE, ((PhysicsPropSync)prop.netSync).propType);
 			Assert.True(client.Logged("ID " + prop.ObjIDs[0] + " registered"));
+			// The server's own prop is sent to its only client, though no other client relays updates.
+			Assert.True(client.Logged("message STATE_UPDATE"));
+		}
+	}
+
+	[Fact]
+	public void ServerConnectWaitsForTheConnectionAndReturnsItsId()
+	{
+		using (World world = new World())
+		{
+			world.Net.ClientPort = world.Port + 20000;
+			world.Key("LeftArrow");
+			using (Peer listener = new Peer(world.Net.ClientPort, true))
+			{
+				Assert.True(listener.Logged("Server socket open"));
+				Assert.True(world.Net.server.Connect("127.0.0.1") > 0);
+				Assert.True(listener.Logged("Player connected"));
+			}
 		}
 	}
 

@@ -70,6 +70,8 @@ sealed class World : IDisposable
 		// The game's net thread never ends: leave it polling a stopped socket with no role.
 		if (Net.netManager != null) Net.netManager.Stop();
 		Net.IsServer = Net.IsClient = false;
+		// The dispatcher's queue is static: what the net thread left in it belongs to this scene.
+		lock (MainThreadDispatcher.ExecutionQueue) MainThreadDispatcher.ExecutionQueue.Clear();
 		Host.Shutdown();
 	}
 }

@@ -19,7 +19,7 @@ public class MirrorReflectionTransform : MonoBehaviour
 	{
 		c = GetComponent<Camera> ();
 		MyTransform = transform;
-		MirrorNormalDirection = Mirror.GetComponent<MeshFilter> ().mesh.normals [0];
+		MirrorNormalDirection = Mirror.TransformDirection (Mirror.GetComponent<MeshFilter> ().mesh.normals [0]);
 		playerCamera = Camera.main;
 		playerTransform = playerCamera.transform;
 	}

@@ -13,7 +13,7 @@ public class PlaneCameraClipping : MonoBehaviour
 	{
 		c = GetComponent<Camera> ();
 		MyTransform = transform;
-		MirrorNormalDirection = Mirror.GetComponent<MeshFilter> ().mesh.normals [0];
+		MirrorNormalDirection = Mirror.TransformDirection (Mirror.GetComponent<MeshFilter> ().mesh.normals [0]);
 	}
 
 	void Update ()

@@ -24,7 +24,7 @@ public class PhysicsPropManager : MonoBehaviour {
 		}
 
 		foreach(var spawnable in Spawnables) {
-			TypeToPrefabDict.Add(spawnable.Typ,spawnable.obj);
+			TypeToPrefabDict[spawnable.Typ] = spawnable.obj;
 		}
 
 		PrefabPool = new Stack<GameObject>[Enum.GetNames(typeof(PhysicsPropType)).Length];

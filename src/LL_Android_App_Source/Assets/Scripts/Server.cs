@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using UnityEngine;
 using LiteNetLib;
 using LiteNetLib.Utils;
@@ -114,6 +116,7 @@ public class Server : MonoBehaviour {
 		Logger.Log("Attempting to connect to " + ip,Log_Channel.NETWORKING);
 		var connectData = new NetDataWriter();
 		var peer = multiplayer.netManager.Connect(ip,TargetPort,connectData);
+		while(peer.ConnectionState == ConnectionState.InProgress)	Thread.Sleep(200);
 
 		if(peer.ConnectionState == ConnectionState.Connected) {
 			Logger.Log("Connected to client. ConnectionId " + peer.ConnectId + " IP " + ip + " Port " + TargetPort,Log_Channel.NETWORKING);
@@ -228,6 +231,7 @@ public class Server : MonoBehaviour {
 			var objdata= pairs.Value;
 
 			var sync = objdata.netSync;
+			if(sync == null)	continue;
 			output.Put(objdata.ObjIDs[0]);
 			sync.GetData(ref output);
 
@@ -245,7 +249,7 @@ public class Server : MonoBehaviour {
 
 		foreach(long id in PlayerIDs) {
 			var queue_to_percat = stateUpdateQueue.GetStateUpdates_ForId(id);
-			if(queue_to_percat.Size() <= 0)	continue;
+			if(queue_to_percat.Size() <= 0 && NetData.MyRootObjects.All(objs => objs.IsEmpty))	continue;
 
 			NetDataWriter updates = new NetDataWriter();
 			updates.Put((byte)ClientMessageTypes.STATE_UPDATE);
