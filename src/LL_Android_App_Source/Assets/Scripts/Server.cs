@@ -41,7 +41,7 @@ public class Server : MonoBehaviour {
 		else	Logger.LogError("Server failed to open socket! Port " + MyPort,Log_Channel.NETWORKING);
 
 		if(observerCamInstance == null) {
-			var cam = Instantiate(observerCam) as GameObject;
+			var cam = Instantiate(observerCam);
 			cam.transform.position = levelControl.MainCameraTransform.position;
 			cam.transform.rotation = levelControl.MainCameraTransform.rotation;
 			observerCamInstance = cam.GetComponent<ObserverCam>();
@@ -87,10 +87,10 @@ public class Server : MonoBehaviour {
 
 				break;
 			case ServerMessageTypes.OBJECT_TO_SPAWN:
-				NetworkObjectType secType= (NetworkObjectType)reader.GetByte();
+				NetworkObjectType objType= (NetworkObjectType)reader.GetByte();
 
 				foreach(long playerID in PlayerIDs) {
-					Logger.Log("Sending " + secType + " spawn request to " + playerID,Log_Channel.NETWORKING);
+					Logger.Log("Sending " + objType + " spawn request to " + playerID,Log_Channel.NETWORKING);
 				}
 
 				break;
@@ -139,21 +139,21 @@ public class Server : MonoBehaviour {
 	}
 
 	public void SendSetPlayerID(NetPeer Target, long id) {
-		var untyped = new NetDataWriter(9, true);
+		var writer = new NetDataWriter(9, true);
 
-		untyped.Put((byte)ClientMessageTypes.SET_PLAYER_ID);
-		untyped.Put(id);
+		writer.Put((byte)ClientMessageTypes.SET_PLAYER_ID);
+		writer.Put(id);
 
 		ConnectedPeers.Add(id,Target);
-		Target.Send(untyped,DeliveryMethod.ReliableUnordered);
+		Target.Send(writer,DeliveryMethod.ReliableUnordered);
 	}
 	public void SendSpawnPlayerToAllButID(long PlayerID) {
 
 		Logger.Log("SendSpawnPlayerToAllButID  " + PlayerID,Log_Channel.NETWORKING);
-		var untyped = new NetDataWriter();
+		var writer = new NetDataWriter();
 
-		untyped.Put((byte)ClientMessageTypes.SPAWN_PLAYER);
-		untyped.Put(PlayerID);
+		writer.Put((byte)ClientMessageTypes.SPAWN_PLAYER);
+		writer.Put(PlayerID);
 
 		NetRootObjData obj = new NetRootObjData() {
 			Owner = PlayerID,
@@ -175,7 +175,7 @@ public class Server : MonoBehaviour {
 
 		
 		
-		untyped.PutArray(obj.ObjIDs);
+		writer.PutArray(obj.ObjIDs);
 
 		client.SpawnPlayer(PlayerID,obj.ObjIDs);
 
@@ -188,37 +188,37 @@ public class Server : MonoBehaviour {
 			if(keyID == PlayerID)	continue;
 
 			Logger.Log("Sending player spawn request to " + keyID,Log_Channel.NETWORKING);
-			peer.Send(untyped,DeliveryMethod.ReliableUnordered);
+			peer.Send(writer,DeliveryMethod.ReliableUnordered);
 		}
 	}
 
 	void SendGameStatePackageTo(long PlayerID) {
-		var untyped = new NetDataWriter();
+		var writer = new NetDataWriter();
 
-		untyped.Put((byte)ClientMessageTypes.GAMESTATEPACKAGE);
-		untyped.Put(PlayerIDs.Count);
+		writer.Put((byte)ClientMessageTypes.GAMESTATEPACKAGE);
+		writer.Put(PlayerIDs.Count);
 
 		foreach(NetworkObjectType type in Enum.GetValues(typeof(NetworkObjectType))) {
-			untyped.Put(NetData.RootObjects[(byte)type].Count);
+			writer.Put(NetData.RootObjects[(byte)type].Count);
 			
 			foreach(KeyValuePair<long,NetRootObjData> root in NetData.RootObjects[(byte)type]) {
 				var netObjData = root.Value;
 				
-				untyped.Put(netObjData.Owner);
-				untyped.PutArray(netObjData.ObjIDs);
+				writer.Put(netObjData.Owner);
+				writer.PutArray(netObjData.ObjIDs);
 			}
 		}
 
-		Logger.Log("Sending gamestatepackage to " + PlayerID + ". There are " + untyped.Length + " bytes",Log_Channel.NETWORKING);
-		ConnectedPeers[PlayerID].Send(untyped,DeliveryMethod.ReliableOrdered);
+		Logger.Log("Sending gamestatepackage to " + PlayerID + ". There are " + writer.Length + " bytes",Log_Channel.NETWORKING);
+		ConnectedPeers[PlayerID].Send(writer,DeliveryMethod.ReliableOrdered);
 	}
 
 	void HandleStateUpdate(ref NetDataReader reader) {
 		long SourceID = reader.GetLong();
 
-		var restoffdata = new byte[reader.AvailableBytes];
-		reader.GetBytes(restoffdata,reader.AvailableBytes);
-		ProcessIndividualStateUpdate(SourceID,ref restoffdata);
+		var restOfData = new byte[reader.AvailableBytes];
+		reader.GetBytes(restOfData,reader.AvailableBytes);
+		ProcessIndividualStateUpdate(SourceID,ref restOfData);
 	}
 
 	void GenerateServerObjectUpdates(long PlayerId,NetworkObjectType typ,ref ServerStateUpdateQueue_WithID_WithType queue) {
@@ -248,15 +248,15 @@ public class Server : MonoBehaviour {
 		//Setup client updates
 
 		foreach(long id in PlayerIDs) {
-			var queue_to_percat = stateUpdateQueue.GetStateUpdates_ForId(id);
-			if(queue_to_percat.Size() <= 0 && NetData.MyRootObjects.All(objs => objs.IsEmpty))	continue;
+			var playerQueue = stateUpdateQueue.GetStateUpdates_ForId(id);
+			if(playerQueue.Size() <= 0 && NetData.MyRootObjects.All(objs => objs.IsEmpty))	continue;
 
 			NetDataWriter updates = new NetDataWriter();
 			updates.Put((byte)ClientMessageTypes.STATE_UPDATE);
 			
 			//Do your own generation of ServerObject updates first
 			foreach(NetworkObjectType typ in Enum.GetValues(typeof(NetworkObjectType))) {
-				var queue = queue_to_percat.Get(typ);
+				var queue = playerQueue.Get(typ);
 				GenerateServerObjectUpdates(id,typ,ref queue);
 
 				updates.Put((short)queue.Size());
@@ -310,7 +310,7 @@ public class Server : MonoBehaviour {
 	public void SendSpawnObject(long Owner,NetworkObjectType ObjType, byte secondaryType) {
 		Logger.Log("Spawning " + ObjType + ", second type " + secondaryType + ", Owner " + Owner);
 
-		var untyped = new NetDataWriter();
+		var writer = new NetDataWriter();
 		
 		long id;
 		lock(NetData.UniqueIDLock) {
@@ -329,21 +329,21 @@ public class Server : MonoBehaviour {
 			NetData.TryAddMyRootObject(ObjType,id,obj);
 		}
 
-		untyped.Put((byte)ClientMessageTypes.OBJECT_TO_SPAWN);
-		untyped.Put((byte)ObjType);
-		untyped.Put(Owner);
-		untyped.PutArray(new long[] {id});
+		writer.Put((byte)ClientMessageTypes.OBJECT_TO_SPAWN);
+		writer.Put((byte)ObjType);
+		writer.Put(Owner);
+		writer.PutArray(new long[] {id});
 
-		untyped.Put(secondaryType);
+		writer.Put(secondaryType);
 		
-		var newreader = new byte[untyped.Length];
-		Buffer.BlockCopy(untyped.Data,1,newreader,0,untyped.Length);
-		var reader = new NetDataReader(newreader);
+		var spawnData = new byte[writer.Length];
+		Buffer.BlockCopy(writer.Data,1,spawnData,0,writer.Length);
+		var reader = new NetDataReader(spawnData);
 
 		client.SpawnSingle(reader);
 
 		foreach(long key in ConnectedPeers.Keys) {
-			ConnectedPeers[key].Send(untyped,DeliveryMethod.ReliableUnordered);
+			ConnectedPeers[key].Send(writer,DeliveryMethod.ReliableUnordered);
 		}
 	}
 }
