@@ -200,7 +200,7 @@ public class Client : MonoBehaviour
             {
                 long owner = reader.GetLong();
 
-                GameObject player = GameObject.Instantiate(prefab) as GameObject;
+                GameObject player = GameObject.Instantiate(prefab);
                 NetRootObjData rootObj = new NetRootObjData();
                 rootObj.Owner = owner;
                 
@@ -313,7 +313,7 @@ public class Client : MonoBehaviour
         GameObject player = NetData.GetPooledInstance(typ);
         if (!player)
         {
-            player = GameObject.Instantiate(prefab) as GameObject;
+            player = GameObject.Instantiate(prefab);
         }
 
         NetRootObjData rootObj = new NetRootObjData();

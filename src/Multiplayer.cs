@@ -299,11 +299,11 @@ public class Multiplayer : MonoBehaviour, INetEventListener
     public long GetUniqueID(Func<long, bool> ContainsKey)
     {
         long result = levelControl.random.Next(int.MinValue, int.MaxValue);
-        result += levelControl.random.Next(int.MinValue, int.MaxValue) >> 0;
+        result += levelControl.random.Next(int.MinValue, int.MaxValue);
         while (ContainsKey(result))
         {
             result = levelControl.random.Next(int.MinValue, int.MaxValue);
-            result += levelControl.random.Next(int.MinValue, int.MaxValue) >> 0;
+            result += levelControl.random.Next(int.MinValue, int.MaxValue);
 
             //if we belabor the connections by going through them all twice or four times, thats okay. There probably won't
             //be billions of connections and if the tick rate is high enough, by the second loop the connection will have been removed.
