@@ -1,5 +1,3 @@
-using Utils = System.Collections;
-using Networking = LiteNetLib;
 using LiteNetLib.Utils;
 
 public enum NetworkObjectType {
