@@ -10,7 +10,7 @@ public struct Quat_32b
     {
         uint returnVal;
         float x, y, z;
-        uint shiftRemainder;
+        uint largestIndex;
         Quaternion t = source;
         t.x *= t.x;
         t.y *= t.y;
@@ -23,29 +23,29 @@ public struct Quat_32b
             if (t.x > t.z)
             {
                 if (t.x > t.w)
-                    shiftRemainder = 0;
+                    largestIndex = 0;
                 else
-                    shiftRemainder = 3;
+                    largestIndex = 3;
             }
             else if (t.z > t.w)
-                shiftRemainder = 2;
+                largestIndex = 2;
             else
-                shiftRemainder = 3;
+                largestIndex = 3;
         }
         else if (t.y > t.z)
         {
             if (t.y > t.w)
-                shiftRemainder = 1;
+                largestIndex = 1;
             else
-                shiftRemainder = 3;
+                largestIndex = 3;
         }
         else if (t.z > t.w)
-            shiftRemainder = 2;
+            largestIndex = 2;
         else
-            shiftRemainder = 3;
+            largestIndex = 3;
 
         bool isLargestNeg;
-        switch (shiftRemainder)
+        switch (largestIndex)
         {
             case 0:
                 isLargestNeg = source.x < 0;
@@ -90,33 +90,33 @@ public struct Quat_32b
         returnVal = ax << 22;
         returnVal += ay << 12;
         returnVal += az << 2;
-        returnVal += shiftRemainder;
+        returnVal += largestIndex;
 
         return returnVal;
     }
 
     public static Quaternion Convert(uint source)
     {
-        uint mode = source % 4;
+        uint largestIndex = source % 4;
         source >>= 2;
         float x, y, z;
 
-        z = (float)(source % 1024);
+        z = source % 1024;
         z -= 512f;
         z /= ValueShift;
         source >>= 10;
             
-        y = (float)(source % 1024);
+        y = source % 1024;
         y -= 512f;
         y /= ValueShift;
         source >>= 10;
 
-        x = (float)source;
+        x = source;
         x -= 512f;
         x /= ValueShift;
 
         float w = Mathf.Sqrt(1 - (x * x + y * y + z * z));
-        switch(mode)
+        switch(largestIndex)
         {
             case 0:
                 return new Quaternion(w, x, y, z);
