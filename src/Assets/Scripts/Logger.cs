@@ -375,27 +375,27 @@ public static class Logger
 		LogMsgTime += "| ";
 
 		//Add message type tag
-		string tmpcrr = LogMsgTime + "<" + Enum.GetNames(typeof(Log_Channel))[(int)msg.channel] + "> ";
+		string LogMsgChannel = LogMsgTime + "<" + Enum.GetNames(typeof(Log_Channel))[(int)msg.channel] + "> ";
 		switch(msg.type)
 		{
 		case Log_Type.DEFAULT:
 			break;
 		case Log_Type.WARNING:
 			LogMsgTime += "<WARNING> ";
-			tmpcrr += "<WARNING> ";
+			LogMsgChannel += "<WARNING> ";
 			break;
 		case Log_Type.ERROR:
 			LogMsgTime += "<ERROR> ";
-			tmpcrr += "<ERROR> ";
+			LogMsgChannel += "<ERROR> ";
 			break;
 		}
 		LogMsgTime += msg.message + "\r\n";
-		tmpcrr += msg.message + "\r\n";
+		LogMsgChannel += msg.message + "\r\n";
 
 		//Write the message to each log file
 		try 
 		{	
-			bytes = Encoding.ASCII.GetBytes(tmpcrr);
+			bytes = Encoding.ASCII.GetBytes(LogMsgChannel);
 			
 			//Only Write messages we *care* about to ALL.log file
 			if(msg.type == Log_Type.DEFAULT)

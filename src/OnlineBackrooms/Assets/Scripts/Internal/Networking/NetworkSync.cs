@@ -158,12 +158,12 @@ public abstract class NetworkSync:MonoBehaviour
 		{
 			i.GetData(ref writer);
 		}
-		StateInfo map = new StateInfo();
-		map.typ = lod.CurrentLod.Compression;
-		map.RootID = ObjectID;
-		map.data = new byte[writer.Length];
-		Buffer.BlockCopy(writer.Data, 0, map.data, 0, writer.Length);
-		return map;
+		StateInfo info = new StateInfo();
+		info.typ = lod.CurrentLod.Compression;
+		info.RootID = ObjectID;
+		info.data = new byte[writer.Length];
+		Buffer.BlockCopy(writer.Data, 0, info.data, 0, writer.Length);
+		return info;
 	}
 	//Reads data to interpolate on the network thread, copies into the other buffer in a deterministic way
 	public virtual void SetData(ref NetDataReader reader)
