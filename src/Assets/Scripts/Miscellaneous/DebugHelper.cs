@@ -95,9 +95,7 @@ public class DebugHelper : MonoBehaviour
 
 	void DrawText (LoggerMessageInstance msg, DebugTextParameters param, Font font)
 	{
-		msg.DrawnText = new GameObject ("LogMessage", (new Type[] {  
-				typeof(TextMesh)  
-		}));
+		msg.DrawnText = new GameObject ("LogMessage", typeof(TextMesh));
 
 		msg.textMesh = msg.DrawnText.GetComponent<TextMesh> ();
 		msg.transform = msg.DrawnText.transform;

@@ -19,7 +19,7 @@ public class PhysicsPropManager : MonoBehaviour {
 	public void Awake() {
 		if(!Application.isPlaying)	return;
 
-		if((Spawnables.Length) != Enum.GetNames(typeof(PhysicsPropType)).Length) {
+		if(Spawnables.Length != Enum.GetNames(typeof(PhysicsPropType)).Length) {
 			Logger.LogWarning("Some network object types were not defined!");
 		}
 
