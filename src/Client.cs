@@ -68,7 +68,7 @@ public class Client : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetKeyDown("1"))
+        if (Input.GetKeyDown("1") && GameServer != null)
         {
             Logger.Log("Sending message to server. SocketID " + GameServer.ConnectId, Log_Channel.NETWORKING);
             multiplayer.SendSocketMessage((byte)ServerMessageTypes.STRING, "Hello Server!", GameServer);

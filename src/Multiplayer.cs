@@ -105,13 +105,13 @@ public class Multiplayer : MonoBehaviour, INetEventListener
 
     private void Update()
     {
-        if(Input.GetKeyDown(KeyCode.LeftArrow))
+        if(Input.GetKeyDown(KeyCode.LeftArrow) && !IsServer && !IsClient)
         {
             Logger.Log("Starting Server...", Log_Channel.NETWORKING);
             StartServer();
         }
 
-        if (Input.GetKeyDown(KeyCode.RightArrow))
+        if (Input.GetKeyDown(KeyCode.RightArrow) && !IsServer && !IsClient)
         {
             Logger.Log("Starting Client...", Log_Channel.NETWORKING);
             StartClient();

@@ -27,6 +27,7 @@ public class LoggerMessageInstance : LoggerMessage {
         message = msg.message;
         type = msg.type;
         channel = msg.channel;
+        priority = msg.priority;
     }
 
     public LoggerMessageInstance(string msg, Log_Channel logchannel, Log_Type typ) {

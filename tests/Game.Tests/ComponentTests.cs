@@ -145,6 +145,15 @@ public class ComponentTests
 		human.transform.position += Vector3.right;
 		rates.UpdatePos(human.position);
 		Near(new Vector3(1.6f, 1f, 0f), rates.vel);
+		// After a reset against a reference away from the origin, a body at rest measures no velocity.
+		Transform reference = new GameObject("Reference").transform;
+		reference.position = new Vector3(0f, 0f, 5f);
+		rates.RelativeTo = reference;
+		human.velocity = Vector3.zero;
+		rates.Reset();
+		Host.Frame(0.02f);
+		rates.UpdatePos(human.position);
+		Near(Vector3.zero, rates.vel);
 		Host.Shutdown();
 	}
 

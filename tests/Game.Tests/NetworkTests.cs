@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using LiteNetLib.Utils;
@@ -12,14 +14,16 @@ public class NetworkTests
 		return NetData.RootObjects[(int)NetworkObjectType.PEASANT].Values.Where(r => r.netSync != null).Select(r => r.netSync.GetComponent<PlayerData>()).ToArray();
 	}
 
-	// The example as a server in another process, with this process's scene joined to it as a client.
-	static Peer JoinServer(World world)
+	// The example as a server in another process, with this process's scene joined to it as a client
+	// (the keys are pressed before the server has answered).
+	static Peer JoinServer(World world, params string[] keys)
 	{
 		Peer server = new Peer(world.Port, true);
 		return server.Check(() =>
 		{
 			Assert.True(server.Logged("Server socket open"));
 			world.Key("RightArrow");
+			foreach (string key in keys) world.Key(key);
 			Assert.True(world.Until(() => Players().Any(p => p.IsMine)));
 		});
 	}
@@ -51,16 +55,28 @@ public class NetworkTests
 	[Fact]
 	public void JoinGetsAnIdAndSpawnsItsOwnControllablePlayer()
 	{
-		using (World world = new World())
-		using (Peer server = JoinServer(world))
+		TextWriter console = Console.Out;
+		StringWriter output = new StringWriter();
+		Console.SetOut(output);
+		try
 		{
-			PlayerData mine = Players().Single(p => p.IsMine);
-			Assert.True(world.Net.IsConnected);
-			Assert.Equal(world.Net.client.MyPlayerID, mine.id);
-			Assert.True(mine.playerControl.enabled);
-			Assert.True(world.Logged("Player id " + mine.id + " has been assigned to me!"));
-			Assert.True(server.Logged("follow up connection event received"));
+			using (World world = new World())
+			using (Peer server = JoinServer(world, "1"))
+			{
+				PlayerData mine = Players().Single(p => p.IsMine);
+				Assert.True(world.Net.IsConnected);
+				Assert.Equal(world.Net.client.MyPlayerID, mine.id);
+				Assert.True(mine.playerControl.enabled);
+				Assert.True(world.Logged("Player id " + mine.id + " has been assigned to me!"));
+				Assert.True(server.Logged("follow up connection event received"));
+			}
 		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		// Key 1 before the server answered sent nothing and threw nothing.
+		Assert.DoesNotContain("NullReferenceException", output.ToString());
 	}
 
 	[Fact]
@@ -118,6 +134,7 @@ public class NetworkTests
 			Assert.Contains("Reason for disconnect: ", log);
 			Assert.Contains("Removed connection " + player.id, log);
 			Assert.False(player);
+			Assert.Empty((IDictionary)typeof(Server).GetField("ConnectedPeers", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(world.Net.server));
 		}
 	}
 
@@ -142,6 +159,8 @@ public class NetworkTests
 			NetRootObjData prop = null;
 			Assert.True(world.Until(() => (prop = NetData.RootObjects[(int)NetworkObjectType.PHYSICS_OBJECT].Values.Single()).netSync != null));
 			Assert.Equal(PhysicsPropType.SPHERE, ((PhysicsPropSync)prop.netSync).propType);
+			// The server's own copy reads the message past its type byte and no further: type, owner, ids, prop type.
+			Assert.True(world.Logged("Queueing SpawnSingleAction package size " + (1 + 8 + 4 + 8 + 1)));
 			Assert.True(client.Logged("ID " + prop.ObjIDs[0] + " registered"));
 			// The server's own prop is sent to its only client, though no other client relays updates.
 			Assert.True(client.Logged("message STATE_UPDATE"));

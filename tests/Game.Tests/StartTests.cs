@@ -16,6 +16,12 @@ public class StartTests
 			Assert.NotNull(world.Level.MainCameraTransform.parent.GetComponent<ObserverCam>());
 			Assert.True(world.Logged("Server socket open. Port " + world.Port, "NETWORKING.log"));
 			Assert.True(world.Logged("Starting Network Thread...", "NETWORKING.log"));
+			// A second start, as server or client, starts nothing.
+			world.Key("LeftArrow");
+			world.Key("RightArrow");
+			string log = world.Log("NETWORKING.log");
+			Assert.DoesNotContain("Server failed to open socket", log);
+			Assert.DoesNotContain("Starting Client", log);
 		}
 	}
 

@@ -106,6 +106,7 @@ public class Server : MonoBehaviour {
 			return false;
 		}
 
+		ConnectedPeers.Remove(id);
 		Logger.Log("Removed connection " + id,Log_Channel.NETWORKING);
 		stateUpdateQueue.RemoveUpdates_ForId(id);
 
@@ -336,8 +337,8 @@ public class Server : MonoBehaviour {
 
 		writer.Put(secondaryType);
 		
-		var spawnData = new byte[writer.Length];
-		Buffer.BlockCopy(writer.Data,1,spawnData,0,writer.Length);
+		var spawnData = new byte[writer.Length - 1];
+		Buffer.BlockCopy(writer.Data,1,spawnData,0,writer.Length - 1);
 		var reader = new NetDataReader(spawnData);
 
 		client.SpawnSingle(reader);

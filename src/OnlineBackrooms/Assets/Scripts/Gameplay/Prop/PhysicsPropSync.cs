@@ -51,13 +51,7 @@ public class PhysicsPropSync : NetworkSync
         }
         //do one final quat normalization check since packetwise,
         //quat ranges can be a maximum opposately signed
-        if
-        (
-            LastRot.x + NextRot.x < 1 &&
-            LastRot.y + NextRot.y < 1 &&
-            LastRot.z + NextRot.z < 1 &&
-            LastRot.w + NextRot.w < 1
-        )
+        if (Quaternion.Dot(LastRot, NextRot) < 0)
         {
             NextRot.Set(-NextRot.x, -NextRot.y,-NextRot.z,-NextRot.w);
         }

@@ -81,7 +81,7 @@ public class NetRates : MonoBehaviour
 	}
 	public void Reset()
 	{
-		pos = lastpos = self.position;
+		pos = lastpos = self.position - RelativeTo.position;
 		vel = lastvel = accel = lastaccel = deltaAccel = Vector3.zero;
 	}
 }

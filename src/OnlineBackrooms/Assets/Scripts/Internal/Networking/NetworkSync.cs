@@ -169,7 +169,7 @@ public abstract class NetworkSync:MonoBehaviour
 	public virtual void SetData(ref NetDataReader reader)
 	{
 		//This operation should finish before the first remote update can be called.
-		lock (OutData)
+		lock (OutData) lock (InData)
 		{
             OutData.start.position = InData.position;
             OutData.start.rotation = InData.rotation;
